@@ -1,0 +1,8 @@
+using CoverShooter;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SpawnEnemies : MonoBehaviour
+{
+    public List<CharacterMotor> enemiesCM = new List<CharacterMotor>();
+}
