@@ -57,7 +57,6 @@ public static class Program
                 return;
             case "load":
                 SceneManager.LoadScene(args[0]);
-                SceneManager.Frame();
                 return;
             case "wait":
                 for (float t = 0.0625f; t < float.Parse(args[0], CultureInfo.InvariantCulture); t += 0.0625f)
@@ -217,7 +216,9 @@ public static class Program
         mapImage.color.a = 96f / 255;
         var fullMapOff = Make("FullMapOff", hud, typeof(RectTransform));
         fullMapOff.SetActive(false);
-        Serialize(map, "stormBG", Make("StormBG", map.transform, typeof(RectTransform)), "stormCircle", Make("StormCircle", map.transform, typeof(RectTransform)).transform,
+        var stormBG = Make("StormBG", map.transform, typeof(RectTransform));
+        stormBG.transform.localScale = new Vector3(0.917f, 0.917f, 0.917f);
+        Serialize(map, "stormBG", stormBG, "stormCircle", Make("StormCircle", map.transform, typeof(RectTransform)).transform,
             "Arrow", Make("Arrow", map.transform, typeof(RectTransform)).transform, "EnemyPoint", Make("EnemyPoint", prefabs, typeof(RectTransform), typeof(Image)),
             "Map", mapImage.transform, "FullMapOff", fullMapOff);
 

@@ -327,11 +327,11 @@ public class JobTests
     [Fact]
     public void PressModoReloadsWithTheNextSetupUntilTheLast()
     {
-        Play("load Ingame", "Modo.PressModo", "");
+        Play("load Ingame", "Modo.PressModo");
         Assert.Equal("Modo: 1", Find("ModoText").GetComponent<Text>().text);
         SetStatic(typeof(Modo), "count", 15);
         var modo = Find("Modo");
-        Play("Modo.PressModo", "");
+        Play("Modo.PressModo");
         Assert.Equal("Modo: Fin", Find("ModoText").GetComponent<Text>().text);
         Assert.Same(modo, Find("Modo"));
     }
