@@ -64,7 +64,7 @@ public class MenuScript : MonoBehaviour
             SaveSystem.SaveToDisk();
         }
 
-        if (PlayerPrefs.GetInt("getmoreopened") == 0)
+        if (PlayerPrefs.GetInt("getmoreopened") == 1)
             InstagramAlert.SetActive(false);
 
         var dt = DateTime.Today.ToString("O");
@@ -102,7 +102,7 @@ public class MenuScript : MonoBehaviour
             SaveSystem.SetInt("Daily",SaveSystem.GetInt("Daily")+1);
             SaveSystem.SetString("StartTime", DateTime.Today.ToString("O"));
             // The flag is set only while Daily is below 12. ShowMenu("DailyReward") resets it to
-            // 0, and a value of 1 hides RewardAlert further down.
+            // 0, and a value of 0 hides RewardAlert further down.
             if (SaveSystem.GetInt("Daily") < 12)
                 PlayerPrefs.SetInt("DailyRewardOpened", 1);
         }
@@ -204,7 +204,7 @@ public class MenuScript : MonoBehaviour
         }
         StartCoroutine(MoneyAddWait());
 
-        if (PlayerPrefs.GetInt("DailyRewardOpened",1) == 1)
+        if (PlayerPrefs.GetInt("DailyRewardOpened",1) == 0)
             RewardAlert.SetActive(false);
 
         Debug.Log("按钮:" + GameObject.Find("Start"));
@@ -218,7 +218,7 @@ public class MenuScript : MonoBehaviour
             {
                 GameObject obj = new GameObject("YSTK", typeof(RectTransform), typeof(Text), typeof(Button));
                 obj.layer = LayerMask.NameToLayer("UI");
-                obj.GetComponent<RectTransform>().rect.Set(0, 0, 500, 80);
+                obj.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 80);
                 obj.GetComponent<Button>().interactable = true;
                 // 给这个按钮添加 点击回调
                 obj.GetComponent<Button>().onClick.AddListener(delegate ()
@@ -255,7 +255,7 @@ public class MenuScript : MonoBehaviour
                     t_QQ.horizontalOverflow = HorizontalWrapMode.Overflow;
 
                     QQobj.transform.parent = startbnt.transform.parent;
-                    QQobj.GetComponent<RectTransform>().rect.Set(0, 0, 50, 50);
+                    QQobj.GetComponent<RectTransform>().sizeDelta = new Vector2(50, 50);
                     QQobj.transform.position = startbnt.transform.position + new Vector3(0, -80);
                 }
             }

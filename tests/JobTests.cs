@@ -63,8 +63,8 @@ public class JobTests
         Assert.Equal(1000, Screen.width);
         Assert.Equal("| Main |", Menu.MenuName.text);
         Assert.Equal(new[] { "Main" }, Active(Menu.transform));
-        Assert.Null(Find("InstagramAlert"));
-        Assert.Null(Find("RewardAlert"));
+        Assert.NotNull(Find("InstagramAlert"));
+        Assert.NotNull(Find("RewardAlert"));
         Play("load Menu");
         Assert.Null(Find("DisconnectedPanel(Clone)"));
     }
@@ -135,6 +135,9 @@ public class JobTests
     {
         var output = Play("load Menu", "click YSTK");
         Assert.Equal("Main", Find("YSTK").transform.parent.name);
+        var link = Find("YSTK").GetComponent<RectTransform>().sizeDelta;
+        var label = Find("KFQQ").GetComponent<RectTransform>().sizeDelta;
+        Assert.Equal(new[] { 500f, 80, 50, 50 }, new[] { link.x, link.y, label.x, label.y });
         Assert.Equal("隐私条款", Find("YSTK").GetComponent<Text>().text);
         Assert.Equal("客服QQ：10000001", Find("KFQQ").GetComponent<Text>().text);
         Assert.Null(Find("Vignette"));
@@ -158,8 +161,6 @@ public class JobTests
     [Fact]
     public void ShowMenuShowsOnlyThatPanelAndHidesItsAlert()
     {
-        PlayerPrefs.SetInt("DailyRewardOpened", 0);
-        PlayerPrefs.SetInt("getmoreopened", 1);
         Play("load Menu");
         Assert.NotNull(Find("RewardAlert"));
         Assert.NotNull(Find("InstagramAlert"));
@@ -172,6 +173,9 @@ public class JobTests
         Assert.Null(Find("InstagramAlert"));
         Play("MenuScript.ShowMenu Nowhere");
         Assert.Empty(Active(Menu.transform));
+        Play("load Menu");
+        Assert.Null(Find("RewardAlert"));
+        Assert.Null(Find("InstagramAlert"));
     }
 
     [Fact]
