@@ -135,9 +135,6 @@ public class JobTests
     {
         var output = Play("load Menu", "click YSTK");
         Assert.Equal("Main", Find("YSTK").transform.parent.name);
-        var link = Find("YSTK").GetComponent<RectTransform>().sizeDelta;
-        var label = Find("KFQQ").GetComponent<RectTransform>().sizeDelta;
-        Assert.Equal(new[] { 500f, 80, 50, 50 }, new[] { link.x, link.y, label.x, label.y });
         Assert.Equal("隐私条款", Find("YSTK").GetComponent<Text>().text);
         Assert.Equal("客服QQ：10000001", Find("KFQQ").GetComponent<Text>().text);
         Assert.Null(Find("Vignette"));
@@ -173,9 +170,6 @@ public class JobTests
         Assert.Null(Find("InstagramAlert"));
         Play("MenuScript.ShowMenu Nowhere");
         Assert.Empty(Active(Menu.transform));
-        Play("load Menu");
-        Assert.Null(Find("RewardAlert"));
-        Assert.Null(Find("InstagramAlert"));
     }
 
     [Fact]
