@@ -84,8 +84,7 @@ public class MenuScript : MonoBehaviour
 
         // debugTime shifts "now" forward by that many hours. For example, debugTime = 30 gives d =
         // 1 and triggers the daily step without waiting.
-        var addime = new TimeSpan(debugTime, 0, 0);
-        ct = ct.AddHours(addime.TotalHours);
+        ct = ct.AddHours(debugTime);
 
         var timeInterval = ct - pt;
 
@@ -121,7 +120,7 @@ public class MenuScript : MonoBehaviour
         {
             for (int i = 0; i < FirstStartWeapons.Length; i++)
             {
-                PlayerPrefs.SetInt("inventory" + (i + 0), FirstStartWeapons[i]);
+                PlayerPrefs.SetInt("inventory" + i, FirstStartWeapons[i]);
             }
         }
 
@@ -211,10 +210,10 @@ public class MenuScript : MonoBehaviour
         Debug.Log("事件系统:" + GameObject.Find("EventSystem"));
         // 找到开始按钮, 参考其坐标 添加 文本
         {
-            GameObject startbnt = GameObject.Find("Start");
+            GameObject startButton = GameObject.Find("Start");
             // This guard keeps repeated menu loads from adding a second link and label under the
             // same parent.
-            if (startbnt.transform.parent.FindChild("YSTK") == null)
+            if (startButton.transform.parent.FindChild("YSTK") == null)
             {
                 GameObject obj = new GameObject("YSTK", typeof(RectTransform), typeof(Text), typeof(Button));
                 obj.layer = LayerMask.NameToLayer("UI");
@@ -237,9 +236,9 @@ public class MenuScript : MonoBehaviour
                 t.raycastTarget = true;
                 obj.GetComponent<Button>().targetGraphic = t;
 
-                obj.transform.parent = startbnt.transform.parent;
+                obj.transform.parent = startButton.transform.parent;
                 obj.transform.SetAsLastSibling();
-                obj.transform.position = startbnt.transform.position + new Vector3(0, 100);
+                obj.transform.position = startButton.transform.position + new Vector3(0, 100);
 
                 /// 隐藏 Vignette
                 GameObject.Find("Vignette").SetActive(false);
@@ -254,9 +253,9 @@ public class MenuScript : MonoBehaviour
                     t_QQ.alignment = TextAnchor.MiddleCenter;
                     t_QQ.horizontalOverflow = HorizontalWrapMode.Overflow;
 
-                    QQobj.transform.parent = startbnt.transform.parent;
+                    QQobj.transform.parent = startButton.transform.parent;
                     QQobj.GetComponent<RectTransform>().sizeDelta = new Vector2(50, 50);
-                    QQobj.transform.position = startbnt.transform.position + new Vector3(0, -80);
+                    QQobj.transform.position = startButton.transform.position + new Vector3(0, -80);
                 }
             }
         }
@@ -273,17 +272,17 @@ public class MenuScript : MonoBehaviour
             PlayerPrefs.SetInt("showAds", 0);
             UnityAds.ShowDefaultAd();
         }
-        var wam = SaveSystem.GetInt("wam");
-        if(wam>0)
+        var pendingMoney = SaveSystem.GetInt("wam");
+        if(pendingMoney>0)
         {
-            MoneyPanelScript.AddMoney(wam, 0f);
+            MoneyPanelScript.AddMoney(pendingMoney, 0f);
             SaveSystem.SetInt("wam",0);
         }
         yield return new WaitForSeconds(1f);
-        var wax = SaveSystem.GetInt("wax");
-        if (wax > 0)
+        var pendingXp = SaveSystem.GetInt("wax");
+        if (pendingXp > 0)
         {
-            MoneyPanelScript.AddXp(wax, 0f);
+            MoneyPanelScript.AddXp(pendingXp, 0f);
             SaveSystem.SetInt("wax", 0);
         }
     }
@@ -512,16 +511,16 @@ public class MenuScript : MonoBehaviour
             RewardAlert.SetActive(false);
         }
         // A space goes before each capital letter, so "DailyReward" becomes "| Daily Reward |".
-        string widthSpace = string.Empty;
+        string spacedName = string.Empty;
         for (int i = 0; i < menuName.Length; i++)
         {
             if (char.IsLetter(menuName[i]) && char.IsUpper(menuName[i]))
             {
-                widthSpace += " ";
+                spacedName += " ";
             }
-            widthSpace += menuName[i];
+            spacedName += menuName[i];
         }
-        MenuName.text = "|" + widthSpace + " |";
+        MenuName.text = "|" + spacedName + " |";
 
         // Only a child named exactly menuName stays active. An unknown name hides every child.
         for (int i = 0; i < this.transform.childCount; i++)
