@@ -102,7 +102,7 @@ public class MiniMapScript : MonoBehaviour
 
     Transform MapMask;
     Vector3 rtPos;
-    private Vector3 t_localScale;
+    private Vector3 savedLocalScale;
 
     [SerializeField]
     private GameObject FullMapOff;
@@ -121,13 +121,13 @@ public class MiniMapScript : MonoBehaviour
             FullMapOff.SetActive(true);
             MapMask = Map.parent;
             Map.SetParent(transform.parent);
-            float temp1 = 0.6666667f;
-            Map.localScale = new Vector3(temp1, temp1, temp1);
-            var rawImageColor = Map.GetComponent<Image>().color;
-            rawImageColor.a = 1;
-            Map.GetComponent<Image>().color = rawImageColor;
-            t_localScale = transform.localScale;
-            transform.localScale = new Vector3(temp1, temp1, temp1);
+            float fullMapScale = 0.6666667f;
+            Map.localScale = new Vector3(fullMapScale, fullMapScale, fullMapScale);
+            var mapColor = Map.GetComponent<Image>().color;
+            mapColor.a = 1;
+            Map.GetComponent<Image>().color = mapColor;
+            savedLocalScale = transform.localScale;
+            transform.localScale = new Vector3(fullMapScale, fullMapScale, fullMapScale);
             rt.sizeDelta = new Vector2(720, 720);
             var imageColor = GetComponent<Image>().color;
             imageColor.a = 0;
@@ -144,10 +144,10 @@ public class MiniMapScript : MonoBehaviour
             rt.sizeDelta = new Vector2(244/2, 244/2);
             Map.SetParent(MapMask);
             Map.localScale = Vector3.one;
-            var rawImageColor = Map.GetComponent<Image>().color;
-            rawImageColor.a = (float)96 / 255;
-            Map.GetComponent<Image>().color = rawImageColor;
-            transform.localScale = t_localScale;
+            var mapColor = Map.GetComponent<Image>().color;
+            mapColor.a = 96f / 255;
+            Map.GetComponent<Image>().color = mapColor;
+            transform.localScale = savedLocalScale;
             var imageColor = GetComponent<Image>().color;
             imageColor.a = 0.18f;
             stormBG.transform.localScale = new Vector3(0.917f, 0.917f, 0.917f);
