@@ -21,7 +21,7 @@ public class Modo : MonoBehaviour
     public UnityEvent[] unityEvents;
     public Mesh[] ReplaceMeshes;
 
-    List<Transform> marvolt = new List<Transform>();
+    List<Transform> recolouredRamps = new List<Transform>();
     public Material[] mati;
 
     public GameObject[] Hider;
@@ -69,12 +69,12 @@ public class Modo : MonoBehaviour
             foreach(var builder in builders)
             {
                 var tr = builder.transform;
-                // marvolt ensures each ramp is recoloured only once. mati needs an entry for every
-                // count used.
-                if(tr.name == "Ramp(Clone)"&& marvolt.Contains(tr) == false)
+                // recolouredRamps ensures each ramp is recoloured only once. mati needs an entry for
+                // every count used.
+                if(tr.name == "Ramp(Clone)"&& recolouredRamps.Contains(tr) == false)
                 {
                     tr.GetChild(1).GetComponent<Renderer>().sharedMaterial = mati[count];
-                    marvolt.Add(tr);
+                    recolouredRamps.Add(tr);
                 }
             }
         }
