@@ -7,11 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // One class, so the tests run one at a time: they share the scene and the game's static state.
-public class JobTests
+public class SceneTests
 {
     readonly StringWriter log = new StringWriter();
 
-    public JobTests()
+    public SceneTests()
     {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Environment.SetEnvironmentVariable("SYSTEM_MEMORY_SIZE", "4000");
